@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ServiceModel.DomainServices.Hosting;
-using System.ServiceModel.DomainServices.Server;
 using System.Data.SqlClient;
 using System.Data;
 using System.IO;

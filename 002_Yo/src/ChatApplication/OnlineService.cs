@@ -5,12 +5,10 @@ using System.Data.SqlClient;
 using System.Diagnostics;
 using System.ServiceModel;
 using System.ServiceModel.Activation;
-using Connector;
 using System.IO;
 using System.Collections.Generic;
 using System.Configuration;
 using SharedDataContract;
-using ALNENIX.ChatService;
 using System.Timers;
 
 namespace ChatApplication

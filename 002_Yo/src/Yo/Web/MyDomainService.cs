@@ -1,5 +1,4 @@
 using System.Data.Entity;
-using System.ServiceModel.DomainServices.EntityFramework;
 using System.ServiceModel.DomainServices.Hosting;
 using System.ServiceModel.DomainServices.Server.ApplicationServices;
 using System.Web.Security;
