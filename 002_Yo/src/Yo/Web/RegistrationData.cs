@@ -50,13 +50,9 @@ namespace Yo.Web
         [RegularExpression("^.*[^a-zA-Z0-9].*$", ErrorMessageResourceName = "ValidationErrorBadPasswordStrength", ErrorMessageResourceType = typeof(ErrorResources))]
         public string Password { get; set; }
 
-        /// <summary>
-        /// DateTime is a value type, so Required never fails here. An unset value is
-        /// DateTime.MinValue, not null.
-        /// </summary>
         [Display(Order = 5, Name = "BirthDateLabel", ResourceType = typeof(RegistrationDataResources))]
         [Required(ErrorMessageResourceName = "ValidationErrorRequiredField", ErrorMessageResourceType = typeof(ErrorResources))]
-        public DateTime DOB { get; set; }
+        public DateTime? DOB { get; set; }
 
         [Display(Order = 6, Name = "GenderLabel", ResourceType = typeof(RegistrationDataResources))]
         [Required(ErrorMessageResourceName = "ValidationErrorRequiredField", ErrorMessageResourceType = typeof(ErrorResources))]
