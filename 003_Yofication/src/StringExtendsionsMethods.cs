@@ -46,6 +46,7 @@ namespace Yofication
                     else
                         res.Append(word);
 
+                    prevCharIsDigit = char.IsLetterOrDigit(word[word.Length - 1]);
                     i += word.Length;
                 }
 
@@ -70,7 +71,7 @@ namespace Yofication
 
         public static bool IsRussionLetter(this char ch)
         {
-            return true;
+            return (ch >= 'А' && ch <= 'я') || ch == 'Ё' || ch == 'ё';
         }
 
         public static bool IsCyrylic(this char s)

@@ -39,8 +39,7 @@ namespace Yofication
             resText = text;
 
             words = process_dict(dict);
-            // Appends without clearing, so the pairing with words holds only on the first call.
-            words.ForEach((x) => deYowords.Add(deyoficate(x)));
+            deYowords = words.Select(deyoficate).ToList();
             return words;
         }
 
