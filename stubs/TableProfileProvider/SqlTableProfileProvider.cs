@@ -8,6 +8,7 @@ using System.Collections.Specialized;
 using System.Configuration;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Web.Configuration;
 using System.Web.Profile;
 
 namespace TableProfileProvider
@@ -93,10 +94,12 @@ namespace TableProfileProvider
             }
         }
 
+        /// <summary>The column of a property: its customProviderData in Web.config, else its name.</summary>
         private static string Column(SettingsProperty property)
         {
-            string column = property.Attributes["CustomProviderData"] as string;
-            return string.IsNullOrEmpty(column) ? property.Name : column;
+            ProfileSection section = (ProfileSection)WebConfigurationManager.GetSection("system.web/profile");
+            ProfilePropertySettings settings = section.PropertySettings[property.Name];
+            return settings == null || string.IsNullOrEmpty(settings.CustomProviderData) ? property.Name : settings.CustomProviderData;
         }
 
         public override int DeleteProfiles(ProfileInfoCollection profiles)
