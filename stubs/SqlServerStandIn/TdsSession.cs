@@ -160,13 +160,13 @@ namespace SqlServerStandIn
             writer.Write(Encoding.Unicode.GetBytes(value));
         }
 
-        private static byte[] Done(byte token, ushort status, long count)
+        private static byte[] Done(byte token, ushort status, long count, ushort command = 0)
         {
             MemoryStream output = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(output);
             writer.Write(token);
             writer.Write(status);
-            writer.Write((ushort)0xC1);
+            writer.Write(command);
             writer.Write(count);
             return output.ToArray();
         }
@@ -252,7 +252,7 @@ namespace SqlServerStandIn
                 output.Write(Done(0xFF, 0x11, Math.Max(affected, 0)), 0, 13);
                 output.WriteByte(0x79);
                 output.Write(new byte[4], 0, 4);
-                output.Write(Done(0xFE, 0x10, Math.Max(affected, 0)), 0, 13);
+                output.Write(Done(0xFE, 0, 0), 0, 13);
             }
             catch (Exception ex)
             {
@@ -384,7 +384,7 @@ namespace SqlServerStandIn
                     }
                 }
 
-                writer.Write(Done(doneToken, 0x11, result.Rows.Count));
+                writer.Write(Done(doneToken, 0x11, result.Rows.Count, 0xC1));
             }
         }
 
