@@ -47,7 +47,8 @@ start-database)
 start-chat)
     "$0" start-database
     mkdir -p "$RUN_DIR/chat/photos"
-    (cd "$RUN_DIR/chat" && run chat mono "$ROOT/002_Yo/src/ChatApplication/bin/Debug/net48/ChatApplication.exe")
+    # Mono's WCF keeps a pool thread blocked for each open session; give the pool room.
+    (cd "$RUN_DIR/chat" && MONO_THREADS_PER_CPU=50 run chat mono "$ROOT/002_Yo/src/ChatApplication/bin/Debug/net48/ChatApplication.exe")
     wait_port 8732 && wait_port 8733
     ;;
 start-site)

@@ -195,6 +195,8 @@ namespace ChatApplication
             MySqlCommand.CommandType = CommandType.StoredProcedure;
             MySqlCommand.Connection = mySqlConnection;
             MySqlCommand.Parameters.Add(param1);
+            MySqlCommand.Parameters.Add(param2);
+            MySqlCommand.Parameters.Add(param3);
             SqlDataAdapter mySqlDataAdapter = new SqlDataAdapter(MySqlCommand);
             DataTable dataTable = new DataTable();
             mySqlDataAdapter.Fill(dataTable);

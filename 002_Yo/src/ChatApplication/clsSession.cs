@@ -92,6 +92,13 @@ namespace ChatApplication
             obj.Closed += new EventHandler(obj_Closing);
             obj.Faulted += new EventHandler(obj_Closing);
 
+            // Mono hands each call a new callback channel that opens on its first send; open it
+            // here, so that the callbacks ThreadedCallBack sends at once do not race to open it.
+            if (obj.State == CommunicationState.Created)
+            {
+                obj.Open();
+            }
+
             mcallback = OperationContext.Current.GetCallbackChannel<IChatCallback>();
         }
 
