@@ -21,7 +21,8 @@ fi
 trap '"$ROOT/scripts/backend.sh" stop' EXIT
 "$ROOT/scripts/backend.sh" start-chat && "$ROOT/scripts/backend.sh" start-site || exit 1
 
-runner=$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472" -name xunit.console.exe | head -n 1)
+packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
+runner="$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 mono "$runner" "$ROOT/tests/Backend.Tests/bin/Debug/net48/Backend.Tests.dll" -noshadow -xml "$RUN_DIR/results.xml"
 /usr/bin/python3 - "$RUN_DIR/results.xml" <<'PY'
 import sys, xml.etree.ElementTree as ET
