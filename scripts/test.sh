@@ -18,6 +18,11 @@ if [ ${#need[@]} -gt 0 ]; then
 fi
 
 "$ROOT/scripts/backend.sh" build || exit 1
+for port in 14330 8732 8733 8080 9000 2525; do
+    if (echo > "/dev/tcp/127.0.0.1/$port") 2> /dev/null; then
+        echo "port $port is taken: stop what runs there (scripts/backend.sh stop) first" >&2; exit 1
+    fi
+done
 trap '"$ROOT/scripts/backend.sh" stop' EXIT
 "$ROOT/scripts/backend.sh" start-chat && "$ROOT/scripts/backend.sh" start-site || exit 1
 
