@@ -16,6 +16,12 @@ namespace ChatApplication
         private IChatCallback mCallback;
 
         /// <summary>
+        /// Mono's WCF loses one of two sends that overlap on a callback channel, so each send holds
+        /// the channel until it has gone out, or until this time has passed.
+        /// </summary>
+        private static readonly TimeSpan SendTimeout = TimeSpan.FromSeconds(10);
+
+        /// <summary>
         /// userEnterperson
         /// </summary>
         private Person userEnterperson;
@@ -179,7 +185,10 @@ namespace ChatApplication
         {
             try
             {
-                mCallback.BeginUserEnter(this.userEnterperson, this.userEntercallback, this.userEnterstate);
+                lock (mCallback)
+                {
+                    mCallback.BeginUserEnter(this.userEnterperson, this.userEntercallback, this.userEnterstate).AsyncWaitHandle.WaitOne(SendTimeout);
+                }
             }
             catch (Exception)
             {
@@ -211,7 +220,10 @@ namespace ChatApplication
         {
             try
             {
-                mCallback.BeginUserActive(this.userActiveperson, this.userActivecallback, this.userActivestate);
+                lock (mCallback)
+                {
+                    mCallback.BeginUserActive(this.userActiveperson, this.userActivecallback, this.userActivestate).AsyncWaitHandle.WaitOne(SendTimeout);
+                }
             }
             catch (Exception)
             {
@@ -243,7 +255,10 @@ namespace ChatApplication
         {
             try
             {
-                mCallback.BeginUserDeActive(this.userDeActiveperson, this.userDeActivecallback, this.userDeActivestate);
+                lock (mCallback)
+                {
+                    mCallback.BeginUserDeActive(this.userDeActiveperson, this.userDeActivecallback, this.userDeActivestate).AsyncWaitHandle.WaitOne(SendTimeout);
+                }
             }
             catch (Exception)
             {
@@ -277,7 +292,10 @@ namespace ChatApplication
         {
             try
             {
-                mCallback.BeginWhisperReceive(this.userWhisperperson, this.userWhispermessage, this.userWhispercallback, this.userWhisperstate);
+                lock (mCallback)
+                {
+                    mCallback.BeginWhisperReceive(this.userWhisperperson, this.userWhispermessage, this.userWhispercallback, this.userWhisperstate).AsyncWaitHandle.WaitOne(SendTimeout);
+                }
             }
             catch (Exception)
             {
@@ -309,7 +327,10 @@ namespace ChatApplication
         {
             try
             {
-                mCallback.BeginUserLeave(this.userLeaveperson, this.userLeavecallback, this.userLeavestate);
+                lock (mCallback)
+                {
+                    mCallback.BeginUserLeave(this.userLeaveperson, this.userLeavecallback, this.userLeavestate).AsyncWaitHandle.WaitOne(SendTimeout);
+                }
             }
             catch (Exception)
             {
@@ -341,7 +362,10 @@ namespace ChatApplication
         {
             try
             {
-                mCallback.BeginAddUserList(this.userAddUserListperson, this.userAddUserListcallback, this.userAddUserListstate);
+                lock (mCallback)
+                {
+                    mCallback.BeginAddUserList(this.userAddUserListperson, this.userAddUserListcallback, this.userAddUserListstate).AsyncWaitHandle.WaitOne(SendTimeout);
+                }
             }
             catch (Exception)
             {
@@ -376,7 +400,10 @@ namespace ChatApplication
         {
             try
             {
-                mCallback.BeginReceiveVideo(this.userVideoperson, this.frame, this.userVideocallback, this.userVideostate);
+                lock (mCallback)
+                {
+                    mCallback.BeginReceiveVideo(this.userVideoperson, this.frame, this.userVideocallback, this.userVideostate).AsyncWaitHandle.WaitOne(SendTimeout);
+                }
             }
             catch (Exception)
             {
