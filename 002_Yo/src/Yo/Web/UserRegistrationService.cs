@@ -160,7 +160,7 @@ namespace Yo.Web {
             string DirectoryName = ImageOrgURL + "\\"+currentperson + "\\";
 
             string[] relfiles = null;
-            if (System.IO.Directory.Exists(DirectoryName))
+            if (IsInsideFolder(DirectoryName) && System.IO.Directory.Exists(DirectoryName))
             {
                 files = System.IO.Directory.GetFiles(DirectoryName);
                 relfiles = new string[files.Length];
@@ -176,13 +176,17 @@ namespace Yo.Web {
         public string SaveImageToGallery(string personname,string fileName, byte[] stream,string ImageOrgURL)
         {
             string filepath = ImageOrgURL + "\\"+personname +"\\";
+            if (!IsInsideFolder(filepath) || !IsInsideFolder(filepath + fileName))
+            {
+                throw new UnauthorizedAccessException("Access to the path is denied.");
+            }
             if(!System.IO.Directory.Exists(filepath))
                 {
                     System.IO.Directory.CreateDirectory(filepath);
                 }
             filepath = filepath + fileName; 
             
-            FileStream fileObject = new FileStream(filepath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fileObject = new FileStream(filepath, FileMode.Create, FileAccess.ReadWrite);
             fileObject.Write(stream, 0, stream.Length);
             fileObject.Close();
 
@@ -194,15 +198,16 @@ namespace Yo.Web {
         {
             string filepath = ImageOrgURL + filename;
             filepath = filepath.Replace("\\", "/");  
-            if(IsInsideFolder(ImageOrgURL, filepath) && File.Exists(filepath))
+            if(IsInsideFolder(filepath) && File.Exists(filepath))
             {
                 File.Delete(filepath); 
             }
 
             return filename; 
         }
-        private static bool IsInsideFolder(string baseFolder, string path)
+        private static bool IsInsideFolder(string path)
         {
+            string baseFolder = ConfigurationManager.AppSettings["ImageGalleryAbsPath"];
             string root = Path.GetFullPath(string.IsNullOrEmpty(baseFolder) ? "." : baseFolder)
                 .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
             string full = Path.GetFullPath(path);
@@ -212,12 +217,16 @@ namespace Yo.Web {
         {
             string _filePath =ImgAbsolutePath;
             _filePath = _filePath +"\\" + fileName +"\\";
+            if (!IsInsideFolder(_filePath) || !IsInsideFolder(_filePath + fileName + ".jpg"))
+            {
+                throw new UnauthorizedAccessException("Access to the path is denied.");
+            }
             if(!System.IO.Directory.Exists(_filePath))
             {
                 System.IO.Directory.CreateDirectory(_filePath); 
             }
             _filePath = _filePath + fileName + ".jpg"; 
-            FileStream fileObject = new FileStream(_filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fileObject = new FileStream(_filePath, FileMode.Create, FileAccess.ReadWrite);
             fileObject.Write(stream, 0, stream.Length);
             fileObject.Close();
 
@@ -240,20 +249,24 @@ namespace Yo.Web {
             string _filePath = ImageAbsolutePath;
             string _defaultfilePath = ImageAbsolutePath + "dummy.jpg";
 
+            if (!IsInsideFolder(_filePath) || !IsInsideFolder(_filePath + fileName + ".jpg"))
+            {
+                throw new UnauthorizedAccessException("Access to the path is denied.");
+            }
             if (!System.IO.Directory.Exists(_filePath))
             {
                 System.IO.Directory.CreateDirectory(_filePath);
             }
             _filePath = _filePath + fileName + ".jpg";
-            FileStream fileObject = new FileStream(_filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
-            FileStream _defaultfileObject = new FileStream(_defaultfilePath, FileMode.Open, FileAccess.Read);
-            int num = (int)_defaultfileObject.Length;
-            byte[] buffer = new byte[num];
-            _defaultfileObject.Read(buffer, 0, num);
+            using (FileStream fileObject = new FileStream(_filePath, FileMode.Create, FileAccess.ReadWrite))
+            using (FileStream _defaultfileObject = new FileStream(_defaultfilePath, FileMode.Open, FileAccess.Read))
+            {
+                int num = (int)_defaultfileObject.Length;
+                byte[] buffer = new byte[num];
+                _defaultfileObject.Read(buffer, 0, num);
 
-            fileObject.Write(buffer, 0, num);
-            fileObject.Close();
-            _defaultfileObject.Close();
+                fileObject.Write(buffer, 0, num);
+            }
             return _filePath;
         }
         private void sentEmail(string _password, string ToEmail)
@@ -265,23 +278,24 @@ namespace Yo.Web {
             string _host = Convert.ToString(ConfigurationManager.AppSettings.Get("MailEmailHost"));
             try
             {
-                MailMessage message = new MailMessage();
-                SmtpClient smtpClient = new SmtpClient();
+                using (MailMessage message = new MailMessage())
+                using (SmtpClient smtpClient = new SmtpClient())
+                {
+                    message.From = new MailAddress(_from);
+                    message.To.Add(new MailAddress(ToEmail));
+                    message.Subject = "WelviDor New Password Email";
 
-                message.From = new MailAddress(_from);
-                message.To.Add(new MailAddress(ToEmail));
-                message.Subject = "WelviDor New Password Email";
+                    message.Body = BuildBody(ToEmail, _password);
+                    message.IsBodyHtml = true;
 
-                message.Body = BuildBody(ToEmail, _password);
-                message.IsBodyHtml = true;
-
-                smtpClient.Host = _host;
-                NetworkCredential cred = new NetworkCredential(); 
-                cred.UserName = _username;
-                cred.Password = _password_1; 
-                smtpClient.Credentials = cred;
-                smtpClient.Port = _port;
-                smtpClient.Send(message);
+                    smtpClient.Host = _host;
+                    NetworkCredential cred = new NetworkCredential(); 
+                    cred.UserName = _username;
+                    cred.Password = _password_1; 
+                    smtpClient.Credentials = cred;
+                    smtpClient.Port = _port;
+                    smtpClient.Send(message);
+                }
             }
             catch (SmtpException)
             {
