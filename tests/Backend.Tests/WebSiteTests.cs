@@ -34,6 +34,11 @@ namespace Backend.Tests
             return name;
         }
 
+        private void SignIn(string name)
+        {
+            Backend.Call(client, "Yo-Web-AuthenticationService", "Login", new { userName = name, password = "secret#1", isPersistent = false });
+        }
+
         private bool Authenticate(string name, string password)
         {
             return (bool)Backend.Call(client, Registration, "Authenticate", new { userName = name, password })["AuthenticateResult"];
@@ -64,7 +69,7 @@ namespace Backend.Tests
             Assert.Equal(File.ReadAllBytes(Backend.ImageFolder + "dummy.jpg"), File.ReadAllBytes(Backend.ImageFolder + name + ".jpg"));
             var row = Backend.Query("SELECT First_Name, User_Country, User_States, Image_Url, User_Active FROM tbl_UserDetails WHERE User_Name = @name", "@name", name).Rows[0];
             Assert.Equal(new object[] { "Amy", "UK", "Kent", Backend.ImageFolder + name + ".jpg", true }, row.ItemArray);
-            Backend.Call(client, "Yo-Web-AuthenticationService", "Login", new { userName = name, password = "secret#1", isPersistent = false });
+            SignIn(name);
             Assert.Equal("Registered Users", (string)Backend.Call(client, "Yo-Web-AuthenticationService", "GetUser", new { })["GetUserResult"]["Roles"][0]);
         }
 
@@ -112,21 +117,31 @@ namespace Backend.Tests
         public void GetUserReadsMembershipAndProfile()
         {
             string name = Register();
+            Assert.Equal(JTokenType.Null, Backend.Call(client, Registration, "GetUser", new { username = name })["GetUserResult"]["Password"].Type);
+            SignIn(name);
             JToken user = Backend.Call(client, Registration, "GetUser", new { username = name })["GetUserResult"];
             Assert.Equal(new[] { name, "secret#1", "pet?", "Pond", "Kent" }, new[] { "UserName", "Password", "Question", "Last_Name", "State" }.Select(k => (string)user[k]));
             Assert.Equal(new System.DateTime(1990, 5, 6), (System.DateTime)user["DOB"]);
         }
 
         [Fact]
-        public void UpdateUserRewritesTheProfile()
+        public void UpdateUserRewritesTheProfileOfTheSignedInUserOnly()
         {
-            string name = Register();
+            string name = Backend.NewName("upd");
             JObject user = NewUser(name);
+            user["ImageSource"] = new byte[] { 1, 2, 3 };
+            Register(user);
+            Backend.Query("UPDATE tbl_UserDetails SET DateCreated = '2020-01-02 03:04:05' WHERE User_Name = @name", "@name", name);
+            user.Remove("ImageSource");
             user["First_Name"] = "Amelia";
             user["State"] = "Essex";
+            Refusal("UpdateUser", new { user });
+            SignIn(name);
             Backend.Call(client, Registration, "UpdateUser", new { user });
             JToken read = Backend.Call(client, Registration, "GetUser", new { username = name })["GetUserResult"];
             Assert.Equal("Amelia Essex", read["First_Name"] + " " + read["State"]);
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes((string)read["ImageURL"]));
+            Assert.Equal(new System.DateTime(2020, 1, 2, 3, 4, 5), Backend.Query("SELECT DateCreated FROM tbl_UserDetails WHERE User_Name = @name", "@name", name).Rows[0][0]);
         }
 
         [Fact]
@@ -135,18 +150,20 @@ namespace Backend.Tests
             string name = Register();
             JObject user = NewUser(name);
             user["Country"] = "IE";
+            SignIn(name);
             Backend.Call(client, Registration, "ImplementUserProfile", new { user, ImgAbsolutePath = Backend.ImageFolder });
             Assert.Equal("IE", Backend.Query("SELECT User_Country FROM tbl_UserDetails WHERE User_Name = @name", "@name", name).Rows[0][0]);
         }
 
         [Fact]
-        public void DeleteUserRunsAsWrittenAndRewritesTheProfile()
+        public void DeleteUserDeactivatesTheUser()
         {
             string name = Register();
             JObject user = NewUser(name);
             user["Last_Name"] = "Williams";
+            SignIn(name);
             Backend.Call(client, Registration, "DeleteUser", new { user });
-            Assert.Equal("Williams", Backend.Query("SELECT Last_Name FROM tbl_UserDetails WHERE User_Name = @name", "@name", name).Rows[0][0]);
+            Assert.Equal(new object[] { "Williams", false }, Backend.Query("SELECT Last_Name, User_Active FROM tbl_UserDetails WHERE User_Name = @name", "@name", name).Rows[0].ItemArray);
         }
 
         [Fact]

@@ -15,6 +15,7 @@ namespace Yo.Web {
     using Yo.Web.Resources;
     using System.Web.Profile;
     using System.Configuration;
+    using System.Web;
 
     [EnableClientAccess()]
     public class UserRegistrationService : DomainService {
@@ -62,6 +63,10 @@ namespace Yo.Web {
         [Invoke]
         public void ImplementUserProfile(RegistrationData user, string ImgAbsolutePath)
         {
+            if (!IsCurrentUser(user.UserName))
+            {
+                throw new UnauthorizedAccessException();
+            }
             if (user.ImageSource == null)
             {
                 user.ImageURL = SaveImageFromFileURL(user.UserName, ImgAbsolutePath);
@@ -87,17 +92,20 @@ namespace Yo.Web {
         }
         [Update]
         public void UpdateUser(RegistrationData user) {
+            if (!IsCurrentUser(user.UserName))
+            {
+                throw new UnauthorizedAccessException();
+            }
             string ImgAbsolutePath = ConfigurationManager.AppSettings["ImageGalleryAbsPath"];
             if (user.ImageSource == null)
             {
-                user.ImageURL = SaveImageFromFileURL(user.UserName, ImgAbsolutePath);
+                user.ImageURL = ProfileBase.Create(user.UserName, true).GetPropertyValue("ImageUrl").ToString();
             }
             else
             {
                 user.ImageURL = SaveImageFile(user.UserName, user.ImageSource, ImgAbsolutePath);
             }
             ProfileBase profile = ProfileBase.Create(user.UserName,true);
-            profile.SetPropertyValue("DateCreated", DateTime.Now);
             profile.SetPropertyValue("LastUpdate", DateTime.Now);
             profile.SetPropertyValue("First_Name", user.First_Name);
             profile.SetPropertyValue("Last_Name", user.Last_Name);
@@ -321,7 +329,10 @@ namespace Yo.Web {
         [Delete]
         public void DeleteUser(RegistrationData user)
         {
-
+            if (!IsCurrentUser(user.UserName))
+            {
+                throw new UnauthorizedAccessException();
+            }
             ProfileBase profile = ProfileBase.Create(user.UserName, true);
             string ImgAbsolutePath = ConfigurationManager.AppSettings["ImageGalleryAbsPath"];
             if (user.ImageSource == null)
@@ -332,7 +343,6 @@ namespace Yo.Web {
             {
                 user.ImageURL = SaveImageFile(user.UserName, user.ImageSource, ImgAbsolutePath);
             }
-            profile.SetPropertyValue("DateCreated", DateTime.Now);
             profile.SetPropertyValue("LastUpdate", DateTime.Now);
             profile.SetPropertyValue("First_Name", user.First_Name);
             profile.SetPropertyValue("Last_Name", user.Last_Name);
@@ -342,7 +352,7 @@ namespace Yo.Web {
             profile.SetPropertyValue("Gender", user.Gender);
             profile.SetPropertyValue("Country", user.Country);
             profile.SetPropertyValue("State", user.State);
-            profile.SetPropertyValue("User_Active", true);
+            profile.SetPropertyValue("User_Active", false);
             profile.Save();
         }
         public IEnumerable<RegistrationData> GetUsers() {
@@ -357,7 +367,10 @@ namespace Yo.Web {
                 user.Email = uservalue.Email;
                 user.Question = uservalue.PasswordQuestion;
                 user.UserName = uservalue.UserName;
-                user.Password = uservalue.GetPassword();
+                if (IsCurrentUser(username))
+                {
+                    user.Password = uservalue.GetPassword();
+                }
 
                 ProfileBase profile = ProfileBase.Create(username,true);
                 user.First_Name = profile.GetPropertyValue("First_Name").ToString();
@@ -370,6 +383,11 @@ namespace Yo.Web {
                 user.State = profile.GetPropertyValue("State").ToString(); 
             }
             return user;
+        }
+
+        private static bool IsCurrentUser(string username)
+        {
+            return string.Equals(HttpContext.Current.User.Identity.Name, username, StringComparison.OrdinalIgnoreCase);
         }
 
         private static string ErrorCodeToString(MembershipCreateStatus createStatus) {
