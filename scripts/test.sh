@@ -4,7 +4,9 @@
 # the line "N passed, N failed".
 set -uo pipefail
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
-export RUN_DIR=${RUN_DIR:-$(mktemp -d /tmp/backend-test.XXXXXX)}
+# "yo" in the run folder's own name, as a user's folder may have, checks that the page derives
+# the image folder from the site's folder alone.
+export RUN_DIR=${RUN_DIR:-$(mktemp -d /tmp/yo-backend-test.XXXXXX)}
 export MONO_IOMAP=all
 
 need=()

@@ -10,6 +10,7 @@ using System.Data.SqlClient;
 using System.Text;
 using System.Collections.Specialized;
 using System.Configuration;
+using System.IO;
 
 namespace Yo.Web
 {
@@ -45,7 +46,7 @@ namespace Yo.Web
                 // the application's physical path.
                 if (key == "photoPath" || key == "ImageGalleryAbsPath" || key == "DummyImgPath")
                 {
-                    string imageValue = Request.PhysicalApplicationPath.Replace("yo", "yoimage");
+                    string imageValue = Path.Combine(Path.GetDirectoryName(Request.PhysicalApplicationPath.TrimEnd('/', '\\')), "yoimage") + Path.DirectorySeparatorChar;
                     if (key == "DummyImgPath")
                     {
                         imageValue = imageValue + "dummy.jpg";
