@@ -300,7 +300,7 @@ namespace ChatApplication
                 throw new UnauthorizedAccessException("Access to the path is denied.");
             }
 
-            FileStream fileStream = new FileStream(fileLocation, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fileStream = new FileStream(fileLocation, FileMode.Create, FileAccess.ReadWrite);
             fileStream.Write(stream, 0, stream.Length);
             fileStream.Close();
             return fileLocation;

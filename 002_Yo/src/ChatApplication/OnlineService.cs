@@ -21,16 +21,17 @@ namespace ChatApplication
 
         public int Increment()
         {
+            int counter;
             try
             {
-                this.intCounter++;
+                counter = System.Threading.Interlocked.Increment(ref this.intCounter);
             }
             catch
             {
                 throw new FaultException<string>("faultDetailtest", "Error while getting user list.");
             }
 
-            return this.intCounter;
+            return counter;
         }
         #region Events
 
@@ -88,17 +89,13 @@ namespace ChatApplication
                         break;
                 }
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
-                ChatFaultContract reason = new ChatFaultContract(ex.Message, ex.ToString());
-
-                throw new FaultException<ChatFaultContract>(reason, "Communication Error");
+                // This runs on a pool thread when the callback completes, with no caller to take a
+                // fault: a client that has gone away only misses this callback.
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
-                ChatFaultContract reason = new ChatFaultContract(ex.Message, ex.ToString());
-
-                throw new FaultException<ChatFaultContract>(reason, "Operation Timeout.");
             }
         }
         #endregion
@@ -184,14 +181,17 @@ namespace ChatApplication
         {
             clsSession result = null;
 
-            foreach(var item in ActiveSessions)
+            lock (ActiveSessions)
             {
-                if (item.Value.CurrentPerson != null)
+                foreach(var item in ActiveSessions)
                 {
-                    if (item.Value.CurrentPerson.Name.ToUpper() == person.Name.ToUpper())
+                    if (item.Value.CurrentPerson != null)
                     {
-                        result = item.Value;
-                        break;
+                        if (item.Value.CurrentPerson.Name.ToUpper() == person.Name.ToUpper())
+                        {
+                            result = item.Value;
+                            break;
+                        }
                     }
                 }
             }
@@ -206,12 +206,15 @@ namespace ChatApplication
             {
                 List<Person> persons = dataservice.GetPersonList(name);
                 clsSession session = null;
-                session = getPersonSession(name);
-                if (session == null)
+                lock (ActiveSessions)
                 {
-                    session = new clsSession(OperationContext.Current, name);
-                    session.Disposed += SessionDisposed;
-                    ActiveSessions.Add(OperationContext.Current.SessionId, session);
+                    session = getPersonSession(name);
+                    if (session == null)
+                    {
+                        session = new clsSession(OperationContext.Current, name);
+                        session.Disposed += SessionDisposed;
+                        ActiveSessions[OperationContext.Current.SessionId] = session;
+                    }
                 }
 
                 foreach (Person p in persons)
@@ -491,11 +494,10 @@ namespace ChatApplication
                     throw new ArgumentException("Invalid file name.", "fileName");
                 }
 
-                FileStream writeStream = new FileStream(photoPath, FileMode.Create, FileAccess.ReadWrite);
-
-                writeStream.Write(stream, 0, stream.Length);
-
-                writeStream.Close();
+                using (FileStream writeStream = new FileStream(photoPath, FileMode.Create, FileAccess.ReadWrite))
+                {
+                    writeStream.Write(stream, 0, stream.Length);
+                }
             }
             catch (Exception ex)
             {
