@@ -108,6 +108,8 @@ namespace Yofication
                         count++;
                     }
                 }
+                else
+                    resTextFast += resText[i];
             }
         }
 
