@@ -12,7 +12,7 @@ using SharedDataContract;
 namespace ChatApplication
 {
     /* NOTE:  You can use the "Rename" command on the context menu to change the class name "DataService" in both code and config file together. */
-    [ServiceBehavior(MaxItemsInObjectGraph = 2147483647, AutomaticSessionShutdown = true, AddressFilterMode = AddressFilterMode.Any)]
+    [ServiceBehavior(MaxItemsInObjectGraph = int.MaxValue, AutomaticSessionShutdown = true, AddressFilterMode = AddressFilterMode.Any)]
     [ServiceContract(Namespace = "")]
     [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
     public class DataService

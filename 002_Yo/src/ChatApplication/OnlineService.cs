@@ -14,7 +14,7 @@ using System.Timers;
 namespace ChatApplication
 {
     [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
-    [ServiceBehaviorAttribute(AutomaticSessionShutdown = true, AddressFilterMode = AddressFilterMode.Any, ConcurrencyMode= ConcurrencyMode.Multiple, InstanceContextMode = InstanceContextMode.Single, MaxItemsInObjectGraph = 2147483647)]
+    [ServiceBehaviorAttribute(AutomaticSessionShutdown = true, AddressFilterMode = AddressFilterMode.Any, ConcurrencyMode= ConcurrencyMode.Multiple, InstanceContextMode = InstanceContextMode.Single, MaxItemsInObjectGraph = int.MaxValue)]
     public class OnlineService : IOnlineService
     {
         private int intCounter;
