@@ -59,11 +59,6 @@ namespace ChatApplication
         private bool disposedValue = false;
 
         /// <summary>
-        /// DisposedDelegate
-        /// </summary>
-        private DisposedDelegate d;
-
-        /// <summary>
         /// clsSession constructor
         /// </summary>
         /// <param name="context">context</param>
@@ -298,34 +293,7 @@ namespace ChatApplication
         /// <summary>
         /// when Obj is Disposed
         /// </summary>
-        public event DisposedDelegate Disposed
-        {
-            add
-            {
-                DisposedDelegate Handler = d;
-                DisposedDelegate Assumed;
-                do
-                {
-                    Assumed = Handler;
-                    DisposedDelegate Combined = (DisposedDelegate)Delegate.Combine(Assumed, value);
-                    Handler = Interlocked.CompareExchange<DisposedDelegate>(ref d, Combined, Assumed);
-                }
-                while ((object)Handler != (object)Assumed);
-            }
-
-            remove
-            {
-                DisposedDelegate Handler = d;
-                DisposedDelegate Assumed;
-                do
-                {
-                    Assumed = Handler;
-                    DisposedDelegate Removed = (DisposedDelegate)Delegate.Remove(Assumed, value);
-                    Handler = Interlocked.CompareExchange<DisposedDelegate>(ref d, Removed, Assumed);
-                }
-                while ((object)Handler != (object)Assumed);
-            }
-        }
+        public event DisposedDelegate Disposed;
 
         /// <summary>
         /// Dispose
@@ -338,9 +306,9 @@ namespace ChatApplication
 
             mIsDipsosing = true;
 
-            if (d != null)
+            if (Disposed != null)
             {
-                d(this.SessionID);
+                Disposed(this.SessionID);
             }
 
             this.disposedValue = true;
