@@ -121,8 +121,7 @@ namespace Yo.Web {
         [Invoke]
         public void ChangePassword(string username, string oldpassword, string newpassword) {
             MembershipUser user = Membership.GetUser(username);
-            bool flag = user.ChangePassword(oldpassword, newpassword);
-            if (!flag) {
+            if (!user.ChangePassword(oldpassword, newpassword)) {
                 throw new DomainException(Resources.ErrorResources.MembershipPasswordChangeError);
             }
         }
@@ -144,8 +143,7 @@ namespace Yo.Web {
         [Invoke]
         public void ChangeSecurityQuestionPassword(string username, string password, string question, string answer) {
             MembershipUser user = Membership.GetUser(username);
-            bool flag = user.ChangePasswordQuestionAndAnswer(password,question,answer);
-            if (!flag) {
+            if (!user.ChangePasswordQuestionAndAnswer(password,question,answer)) {
                 throw new DomainException(Resources.ErrorResources.MembershipPasswordChangeError);
             }
         }
@@ -243,9 +241,9 @@ namespace Yo.Web {
         private byte[] GetBytesFromImage(string fileName)
         {
             FileStream fileObject = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
-            int num = (int)fileObject.Length;
-            byte[] buffer = new byte[num];
-            fileObject.Read(buffer, 0, num);
+            int length = (int)fileObject.Length;
+            byte[] buffer = new byte[length];
+            fileObject.Read(buffer, 0, length);
             fileObject.Close();
 
             return buffer;
@@ -269,21 +267,21 @@ namespace Yo.Web {
             using (FileStream fileObject = new FileStream(_filePath, FileMode.Create, FileAccess.ReadWrite))
             using (FileStream _defaultfileObject = new FileStream(_defaultfilePath, FileMode.Open, FileAccess.Read))
             {
-                int num = (int)_defaultfileObject.Length;
-                byte[] buffer = new byte[num];
-                _defaultfileObject.Read(buffer, 0, num);
+                int length = (int)_defaultfileObject.Length;
+                byte[] buffer = new byte[length];
+                _defaultfileObject.Read(buffer, 0, length);
 
-                fileObject.Write(buffer, 0, num);
+                fileObject.Write(buffer, 0, length);
             }
             return _filePath;
         }
         private void sentEmail(string _password, string ToEmail)
         {
             string _from = ConfigurationManager.AppSettings.Get("FromE"); ;
-            string _password_1 = ConfigurationManager.AppSettings.Get("MailEmailPassword");
+            string _mailPassword = ConfigurationManager.AppSettings.Get("MailEmailPassword");
             string _username = ConfigurationManager.AppSettings.Get("MailEmailID"); ;
             int _port = Convert.ToInt32(ConfigurationManager.AppSettings.Get("MailEmailport"));
-            string _host = Convert.ToString(ConfigurationManager.AppSettings.Get("MailEmailHost"));
+            string _host = ConfigurationManager.AppSettings.Get("MailEmailHost");
             try
             {
                 using (MailMessage message = new MailMessage())
@@ -299,7 +297,7 @@ namespace Yo.Web {
                     smtpClient.Host = _host;
                     NetworkCredential cred = new NetworkCredential(); 
                     cred.UserName = _username;
-                    cred.Password = _password_1; 
+                    cred.Password = _mailPassword; 
                     smtpClient.Credentials = cred;
                     smtpClient.Port = _port;
                     smtpClient.Send(message);
