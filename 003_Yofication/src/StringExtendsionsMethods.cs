@@ -22,7 +22,7 @@ namespace Yofication
             var firstChar = word[0];
             var res = new StringBuilder();
 
-            bool prevCharIsDigit = false;
+            bool prevCharIsLetterOrDigit = false;
             int i = 0;
 
             // цикл по строке
@@ -32,29 +32,27 @@ namespace Yofication
 
                 char m = s[i]; // выудим символ
                                // вначале проверим, хотя бы первый символ слова совпадает с первым
-                if ((m == firstChar) && !prevCharIsDigit && (s.Substring(i, word.Length).Equals(word)))
+                if ((m == firstChar) && !prevCharIsLetterOrDigit && (s.Substring(i, word.Length).Equals(word)))
                 {
                     subsIsPerformed = true;
-                    bool nextCharIsWord = true;
+                    bool nextCharEndsWord = true;
 
                     // case when the string that is the part of the word
                     if ((s.Length > (i + word.Length)) && char.IsLetterOrDigit(s[i + word.Length]))
-                        nextCharIsWord = false;
+                        nextCharEndsWord = false;
 
-                    if (nextCharIsWord)
+                    if (nextCharEndsWord)
                         res.Append(bywhat);
                     else
                         res.Append(word);
 
-                    prevCharIsDigit = char.IsLetterOrDigit(word[word.Length - 1]);
+                    prevCharIsLetterOrDigit = char.IsLetterOrDigit(word[word.Length - 1]);
                     i += word.Length;
                 }
 
                 if (!subsIsPerformed)
                 {
-                    // Despite its name, this flag records letters as well as digits, so a match
-                    // can only start at a word boundary.
-                    prevCharIsDigit = char.IsLetterOrDigit(m);// current char
+                    prevCharIsLetterOrDigit = char.IsLetterOrDigit(m);// current char
                     res.Append(m);
                     i++;
                 }
